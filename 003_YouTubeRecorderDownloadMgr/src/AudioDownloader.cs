@@ -22,14 +22,14 @@ namespace YouTubeRecorder.DownloadMgr
         {
             try
             {
-                Result = new Entities.DownloadInfo() { Result = Entities.DownloadResult.NoDatafound, Name = "" };
+                Result = new Entities.DownloadInfo() { Result = Entities.DownloadResult.NOTHING, Name = "" };
                 // A separate downloader writes the MP4, so this instance fetches the video again
                 // for bitrate and name.
                 VideoDownloader video = new VideoDownloader();
                 video.DownloadFolder = this.DownloadFolder;
                 video.YouTubeID = this.YouTubeID;
                 await video.Download();
-                if (video.Result.Result == Entities.DownloadResult.Success)
+                if (video.Result.Result == Entities.DownloadResult.OK)
                 {
 
                     int bitrate = await GetAudioBitrateFromVideo();
@@ -70,13 +70,13 @@ namespace YouTubeRecorder.DownloadMgr
                     catch
                     {
                     }
-                    Result = new Entities.DownloadInfo() { Result = Entities.DownloadResult.Success, Name = this.DownloadFolder + outFileName };
+                    Result = new Entities.DownloadInfo() { Result = Entities.DownloadResult.OK, Name = this.DownloadFolder + outFileName };
                 }
 
             }
             catch (Exception ex)
             {
-                // Any failure leaves Result at NoDatafound and is only written to the console.
+                // Any failure leaves Result at NOTHING and is only written to the console.
                 Console.WriteLine(ex.ToString());
             }
         }
