@@ -40,7 +40,10 @@ namespace Syncfusion.Windows.Tools.Controls
             get { return backStage; }
             set
             {
-                panel.Children.Remove(backStage);
+                if (backStage != null)
+                {
+                    panel.Children.Remove(backStage);
+                }
                 backStage = value;
                 panel.Children.Add(value);
             }
