@@ -457,7 +457,8 @@ namespace YouTubeRecorder
 
                 // The download runs on a pool thread so the window stays responsive. The code
                 // after the await resumes on the UI thread, which is what allows it to change
-                // lvDownloads.
+                // lvDownloads. FullPath becomes the file saved, the .mp3 for audio, or empty when
+                // nothing was found.
                 await Task.Run(async () =>                
                 {
                     if (contentTypeIsVideo)
@@ -469,6 +470,7 @@ namespace YouTubeRecorder
                         };
 
                         await downloader.Download();
+                        currentDownload.FullPath = downloader.Result.Name;
                     }
                     else
                     {
@@ -479,6 +481,7 @@ namespace YouTubeRecorder
                         };
 
                         await downloader.Download();
+                        currentDownload.FullPath = downloader.Result.Name;
                     }
                 });
 
@@ -486,7 +489,8 @@ namespace YouTubeRecorder
                 // because removing from lstUiInfo here would break the caller's foreach over it.
                 if (isSingleDownload)
                 {
-                    if (Properties.Settings.Default.RemoveFinishedDownloads == true)
+                    // Only a finished download is removed; a failed one stays queued.
+                    if (Properties.Settings.Default.RemoveFinishedDownloads == true && File.Exists(currentDownload.FullPath))
                     {
                         // List<UiInfo> raises no change notifications, so ItemsSource is detached
                         // and reattached to make the ListView show the new contents.
@@ -861,9 +865,10 @@ namespace YouTubeRecorder
                     {
                         if (removeFinished)
                         {
-                            // With the setting on, every entry is collected, whether or not its
-                            // file exists.
-                            delList.Add(item);
+                            // With the setting on, only entries whose file exists are collected;
+                            // failed and skipped ones stay queued.
+                            if (File.Exists(item.FullPath))
+                                delList.Add(item);
                         }
                         else
                         {
