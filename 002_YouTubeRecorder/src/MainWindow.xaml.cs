@@ -423,9 +423,9 @@ namespace YouTubeRecorder
             // stop a batch.
             try
             {
-                // The cancel flag is checked before anything else, so every item reached after a
-                // cancel returns at once.
-                if (App.CancelCurrentDownloads)
+                // The cancel flag is checked before anything else, so every batch item reached after
+                // a cancel returns at once. It belongs to the batch, so a single download ignores it.
+                if (!isSingleDownload && App.CancelCurrentDownloads)
                     return;
 
                 // Read fresh on every call, so a folder changed between items applies to the next
