@@ -892,8 +892,9 @@ namespace YouTubeRecorder
                     this.PlaySound();
 
                     // Read from the checkbox itself because the choice is never saved. This is
-                    // reached only when nothing above threw.
-                    if (chkShutdownAfterDownloads.IsChecked == true)
+                    // reached only when nothing above threw, and a cancelled batch does not shut
+                    // down.
+                    if (chkShutdownAfterDownloads.IsChecked == true && !App.CancelCurrentDownloads)
                     {
                         this.ShutdownWorkStation();
                     }
