@@ -76,8 +76,10 @@ namespace YouTubeRecorder.DownloadMgr
             }
             catch (Exception ex)
             {
-                // Any failure leaves Result at NOTHING and is only written to the console.
+                // Any failure leaves Result at NOTHING, is written to the console and is passed on
+                // to the caller.
                 Console.WriteLine(ex.ToString());
+                throw;
             }
         }
 
