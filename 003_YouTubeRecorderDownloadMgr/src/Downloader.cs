@@ -140,9 +140,8 @@ namespace YouTubeRecorder.DownloadMgr
             if (this.HasBeenInitialized())
             {
 
-                // The temp file created by GetTempFileName keeps its .tmp name; only a new .jpg
-                // path is derived, so two files result.
-                string tmpFileNa = Path.GetTempFileName().Replace(".tmp", ".jpg");
+                // A random .jpg name in the temp folder; only the downloaded thumbnail is created.
+                string tmpFileNa = Path.ChangeExtension(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), ".jpg");
                 using (WebClient client = new WebClient())
                 {
                     string url = string.Format("http://img.youtube.com/vi/{0}/1.jpg", this.YouTubeID);
