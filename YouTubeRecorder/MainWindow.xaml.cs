@@ -836,7 +836,7 @@ namespace YouTubeRecorder
                     // The position starts at 1 for the status text: with three items it shows
                     // "downloading file 1 of 3" through "3 of 3".
                     int cntCurrentPos = 1;
-                    int cntMaxDoads = lstUiInfo.Count;
+                    int cntMaxDownloads = lstUiInfo.Count;
 
                     //Iterate through download list and finally remove items
                     foreach (var item in lstUiInfo)
@@ -848,7 +848,7 @@ namespace YouTubeRecorder
 
                         // Each item is awaited before the next begins, so downloads run one at a
                         // time in list order.
-                        await DownloadVideo(item, false, cntCurrentPos, cntMaxDoads);
+                        await DownloadVideo(item, false, cntCurrentPos, cntMaxDownloads);
                         cntCurrentPos++;
                     }
 

@@ -141,16 +141,16 @@ namespace YouTubeRecorder.DownloadMgr
             {
 
                 // A random .jpg name in the temp folder; only the downloaded thumbnail is created.
-                string tmpFileNa = Path.ChangeExtension(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), ".jpg");
+                string tmpFileName = Path.ChangeExtension(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), ".jpg");
                 using (WebClient client = new WebClient())
                 {
                     string url = string.Format("http://img.youtube.com/vi/{0}/1.jpg", this.YouTubeID);
-                    await client.DownloadFileTaskAsync(new Uri(url), tmpFileNa);
+                    await client.DownloadFileTaskAsync(new Uri(url), tmpFileName);
                 }
                 // Returns an empty string unless the thumbnail file exists after the download.
-                if (File.Exists(tmpFileNa))
+                if (File.Exists(tmpFileName))
                 {
-                    mRet = tmpFileNa;
+                    mRet = tmpFileName;
                 }
             }
             return mRet;
