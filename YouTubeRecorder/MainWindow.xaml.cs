@@ -333,8 +333,7 @@ namespace YouTubeRecorder
         /// </summary>
         private void CheckRemoveFinishedDownloads()
         {
-            bool RemoveFinished = Properties.Settings.Default.RemoveFinishedDownloads;
-            chkRemoveFinishedDownloads.IsChecked = RemoveFinished;
+            chkRemoveFinishedDownloads.IsChecked = Properties.Settings.Default.RemoveFinishedDownloads;
         }
 
         /// <summary>
@@ -343,8 +342,7 @@ namespace YouTubeRecorder
         /// </summary>
         private void CheckPlaySoundAfterDownloads()
         {
-            bool play = Properties.Settings.Default.PlaySoundAfterDownloads;
-            chkPlaySfxfterDownloads.IsChecked = play;
+            chkPlaySfxfterDownloads.IsChecked = Properties.Settings.Default.PlaySoundAfterDownloads;
         }
 
         /// <summary>
@@ -453,7 +451,7 @@ namespace YouTubeRecorder
                 // The selection is read on the UI thread before Task.Run, because code on the
                 // worker thread may not touch WPF controls. Index 0 means Video; any other index
                 // means Audio.
-                bool contentTypeIsVideo = lbxSaveAs.SelectedIndex == 0 ? true : false;
+                bool contentTypeIsVideo = lbxSaveAs.SelectedIndex == 0;
 
                 // The download runs on a pool thread so the window stays responsive. The code
                 // after the await resumes on the UI thread, which is what allows it to change

@@ -35,7 +35,7 @@ namespace YouTubeRecorder.DownloadMgr
                     int bitrate = await GetAudioBitrateFromVideo();
                     // Scales kilobits to bits with 1024, e.g. 128 becomes 131072; -1 becomes -1024
                     // and falls to the default.
-                    int desiredAudioBitRate = ((int)bitrate) *1024;
+                    int desiredAudioBitRate = bitrate * 1024;
                     string vidFilePath = await GetVideoFileName();
                     string outFileName = vidFilePath.Replace(".mp4", ".mp3");
                     if (!outFileName.EndsWith(".mp3"))

@@ -62,7 +62,7 @@ namespace YouTubeRecorder.DownloadMgr
             theVideo = null;
             if (this.HasBeenInitialized())
             {
-                using (var service = Client.For((YouTube.Default)))
+                using (var service = Client.For(YouTube.Default))
                 {
                     var theVideos = await service.GetAllVideosAsync("https://www.youtube.com/watch?v=" + this.YouTubeID);
                     if (theVideos != null)
