@@ -1012,7 +1012,7 @@ namespace YouTubeRecorder
         }
 
         /// <summary>
-        /// Needs to be done after application was upgraded. rFunction acquires old settings and stored it again..
+        /// Needs to be done after application was upgraded. This function acquires the old settings and stores them again.
         /// </summary>
         private void UpgradeUserSettings()
         {
